@@ -46,7 +46,7 @@ namespace Licensing
         {
             int c = GetStringLength(o);
             if (c != GetStringLength(e))
-                return e.Length - o.Length;
+                return GetStringLength(e) - c;
 
             for (int i = 0; i < c; i++)
             {

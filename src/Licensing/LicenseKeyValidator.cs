@@ -106,25 +106,25 @@ namespace Licensing
         {
             switch (e)
             {
-                case 1001:
+                case ErrCode1001:
                     return StringTable.Strings.Get(1430);
-                case 1002:
+                case ErrCode1002:
                     return StringTable.Strings.Get(1494);
-                case 1003:
+                case ErrRegisterCodeMismatch:
                     return StringTable.Strings.Get(1558);
-                case 1004:
+                case ErrConfirmCodeMismatch:
                     return StringTable.Strings.Get(1654);
-                case 1005:
+                case ErrDateOutOfRange:
                     return StringTable.Strings.Get(1750);
-                case 1006:
+                case ErrCode1006:
                     return StringTable.Strings.Get(1872);
-                case 1007:
+                case ErrInvalidMac:
                     return StringTable.Strings.Get(1922);
-                case 1008:
+                case ErrCode1008:
                     return StringTable.Strings.Get(1988);
-                case 1009:
+                case ErrCode1009:
                     return StringTable.Strings.Get(2054);
-                case 0:
+                case ErrNone:
                     return StringTable.Strings.Get(2116);
                 default:
                     return StringTable.Strings.Get(2138);

@@ -496,38 +496,38 @@ namespace Licensing
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static bool IsUnmarked(byte[] r)
+        public static bool IsUnmarked(byte[] encIn)
         {
-            string srcstr = System.Text.Encoding.Default.GetString(r);
-            if ((srcstr.Contains(StringTable.Strings.Get(2174))) == true)
+            string srcstr = System.Text.Encoding.Default.GetString(encIn);
+            if (srcstr.Contains(StringTable.Strings.Get(2174)))
                 return false;
             else
                 return true;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static bool DecodeLicenseBlock(byte[] p3, byte[] p1, byte[] p2)
+        public static bool DecodeLicenseBlock(byte[] decOut, byte[] encIn, byte[] pTmpMac)
         {
             byte[] pTmpDat = new byte[256];
             try
             {
-                if (IsUnmarked(p1) == false)
+                if (!IsUnmarked(encIn))
                 {
-                    CopyBytes(p3, p1, 0, 0, GetStringLength(p1));
+                    CopyBytes(decOut, encIn, 0, 0, GetStringLength(encIn));
                     return true;
                 }
-                byte u1;
-                byte e1;
-                int len = GetStringLength(p1);
+                byte crc;
+                byte storedCrc;
+                int len = GetStringLength(encIn);
                 if (len == 0)
                 {
                     return false;
                 }
-                e1 = FromHexChar(p1[len - 1]);
-                e1 = (byte)(e1 + FromHexChar(p1[len - 2]) * 16);
-                e1 = (byte)(e1 ^ p1[0]);
-                u1 = XorChecksum(p1, 1, len - 3);
-                if (u1 != e1)
+                storedCrc = FromHexChar(encIn[len - 1]);
+                storedCrc = (byte)(storedCrc + FromHexChar(encIn[len - 2]) * HighNibbleFactor);
+                storedCrc = (byte)(storedCrc ^ encIn[0]);
+                crc = XorChecksum(encIn, 1, len - 3);
+                if (crc != storedCrc)
                 {
                     return false;
                 }
@@ -535,16 +535,16 @@ namespace Licensing
                 int i = 0;
                 for (; i < len / 2; i++)
                 {
-                    pTmpDat[i] = (byte)(FromHexChar(p1[2 * i]) << 4);
-                    pTmpDat[i] += (byte)(FromHexChar(p1[2 * i + 1]));
+                    pTmpDat[i] = (byte)(FromHexChar(encIn[2 * i]) << 4);
+                    pTmpDat[i] += FromHexChar(encIn[2 * i + 1]);
                 }
                 int m = len / 2;
                 i = 0;
                 for (; i < m; i++)
                 {
-                    p3[i] = (byte)(pTmpDat[i] ^ p2[i % 12]);
+                    decOut[i] = (byte)(pTmpDat[i] ^ pTmpMac[i % MacLength]);
                 }
-                p3[m] = 0;
+                decOut[m] = 0;
                 return true;
             }
             catch (LicenseErrors.LicenseException xe)
@@ -573,11 +573,10 @@ namespace Licensing
                 byte xorval;
                 for (i = 0; i < cLen; i++)
                 {
-                    xorval = (byte)(strIn[i] ^ pTmpMac[i % 12]);
+                    xorval = (byte)(strIn[i] ^ pTmpMac[i % MacLength]);
                     sb.AppendFormat(StringTable.Strings.Get(2180), xorval);
                 }
-                string strTmp = sb.ToString();
-                byte[] Tmpbt = System.Text.Encoding.Default.GetBytes(strTmp);
+                byte[] Tmpbt = System.Text.Encoding.Default.GetBytes(sb.ToString());
                 crc = XorChecksum(Tmpbt, 0, cLen * 2);
                 sb.AppendFormat(StringTable.Strings.Get(2196), crc);
                 Tmpbt = System.Text.Encoding.Default.GetBytes(sb.ToString());

@@ -29,17 +29,20 @@ namespace Bootstrap
 
 namespace Calendar
 {
+  /// <summary>
+  /// A broken-down time: Month counts from 0 (January) and Year from 1900.
+  /// </summary>
   internal struct Counters
   {
-    public int Value1;
+    public int Second;
 
-    public int Value2;
-    public int Value3;
-    public int Value4;
-    public int Value5;
-    public int Value6;
-    public int Value7;
-    public int Value8;
+    public int Minute;
+    public int Hour;
+    public int Day;
+    public int Month;
+    public int Year;
+    public int WeekDay;
+    public int YearDay;
     public int Value9;
   }
 }

@@ -150,14 +150,14 @@ namespace Licensing
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static UInt32 ToUnixTime(Calendar.Counters e)
         {
-            UInt32 time1970 = (UInt32)(365 * (e.Value6 - 70) + CumulativeDays[e.Value5] + (e.Value4 - 1));
-            time1970 += (UInt32)((e.Value6 - 69) / 4);
+            UInt32 time1970 = (UInt32)(365 * (e.Year - 70) + CumulativeDays[e.Month] + (e.Day - 1));
+            time1970 += (UInt32)((e.Year - 69) / 4);
 
-            if ((e.Value5 > 1) && ((e.Value6 % 4 == 0)))
+            if ((e.Month > 1) && ((e.Year % 4 == 0)))
             {
                 time1970 += 1;
             }
-            UInt32 utc = (UInt32)(e.Value1 + 60 * e.Value2 + 3600 * (e.Value3 + 24 * time1970));
+            UInt32 utc = (UInt32)(e.Second + 60 * e.Minute + 3600 * (e.Hour + 24 * time1970));
 
             return utc;
         }
@@ -208,14 +208,14 @@ namespace Licensing
             dwGregorianDay = (dwDay - iTmpDays) + 1;
             dwWeek = ((dwTmp3 + 4) % 7);
 
-            timeinfo.Value8 = (int)dwDay;
-            timeinfo.Value1 = (int)dwS;
-            timeinfo.Value2 = (int)dwM;
-            timeinfo.Value3 = (int)dwH;
-            timeinfo.Value4 = (int)dwGregorianDay;
-            timeinfo.Value7 = (int)dwWeek;
-            timeinfo.Value5 = (int)dwMonth;
-            timeinfo.Value6 = (int)dwYear;
+            timeinfo.YearDay = (int)dwDay;
+            timeinfo.Second = (int)dwS;
+            timeinfo.Minute = (int)dwM;
+            timeinfo.Hour = (int)dwH;
+            timeinfo.Day = (int)dwGregorianDay;
+            timeinfo.WeekDay = (int)dwWeek;
+            timeinfo.Month = (int)dwMonth;
+            timeinfo.Year = (int)dwYear;
 
             return timeinfo;
         }
